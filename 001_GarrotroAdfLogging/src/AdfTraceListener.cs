@@ -221,10 +221,9 @@ namespace Garrotro.Adf.Logging
            
             if (writer == null)
             {
-                // At most two attempts: the plain name, then "(1)" if the first throws
-                // IOException; "(2)" is computed but never tried, so a second IOException returns
-                // false.
-                for (int index = 1; index < 3; index++)
+                // At most three attempts: the plain name, then "(1)" and "(2)" while each throws
+                // IOException; a third IOException returns false.
+                for (int index = 1; index <= 3; index++)
                 {
                     try
                     {                        
