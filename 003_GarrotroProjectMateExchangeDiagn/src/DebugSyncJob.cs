@@ -138,13 +138,10 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
 											MeetingRequestsSyncMode = (SynchronizationMode)reader.GetInt32(meetingRequestSyncModeOrdinal),
 											CourtMeetingsSyncMode = (SynchronizationMode)reader.GetInt32(caseMeetingSyncModeOrdinal),
 											CalendarSyncPeriod = (CalendarSyncPeriod)reader.GetInt32(calendarSpanPeriodOrdinal),
-											MeetingRequestSyncPeriod = (CalendarSyncPeriod)(reader.GetInt32(meetingRequestSyncModeOrdinal) + 1),
+											MeetingRequestSyncPeriod = (CalendarSyncPeriod)reader.GetInt32(meetingRequestsSpanPeriodOrdinal),
 											SyncReminders = reader.GetInt32(syncRemindersOrdinal) == 1,
 											LoggingMode = (UserLoggingMode)reader.GetInt32(loggingModeOrdinal)
 							            };
-							// MeetingRequestSyncPeriod is taken from the meeting-request sync mode
-							// column plus one, not from the MeetingRequestSyncPeriod ordinal. For
-							// example, mode 2 becomes period value 3.
 							users.Add(user);
 						}
 
