@@ -2,10 +2,6 @@ using System;
 using System.Security.Principal;
 using System.Windows;
 using Garrotro.Adf.Common;
-using Garrotro.Adf.Common.DataAccess;
-using Garrotro.Adf.Common.Helpers;
-using Garrotro.Adf.Common.Logging;
-using Garrotro.Adf.Common.Types;
 using Garrotro.ProjectMate.ExchangeSync.Configuration;
 using Microsoft.Win32;
 
