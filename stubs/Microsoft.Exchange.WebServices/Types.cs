@@ -19,7 +19,7 @@ namespace Microsoft.Exchange.WebServices.Data
     public enum ConflictResolutionMode { NeverOverwrite, AutoResolve, AlwaysOverwrite }
     public enum DeleteMode { HardDelete, SoftDelete, MoveToDeletedItems }
     public enum SyncFolderItemsScope { NormalItems, NormalAndAssociatedItems }
-    public enum ServiceError { ErrorItemNotFound, ErrorNonExistentMailbox, ErrorImpersonateUserDenied }
+    public enum ServiceError { ErrorItemNotFound, ErrorNonExistentMailbox }
 
     public class ExchangeCredentials
     {
@@ -149,7 +149,6 @@ namespace Microsoft.Exchange.WebServices.Data
     public class PropertySet
     {
         public static readonly PropertySet IdOnly = new PropertySet();
-        public static readonly PropertySet FirstClassProperties = new PropertySet();
     }
 
     public class FolderView
