@@ -3,7 +3,7 @@
 // with the result sets kept for that procedure in "<data>/<schema>.<name>.tsv", or with SQL Server's
 // error 2812 when there is no such file. A data file holds result sets separated by an empty line:
 // a header "Column:type" per column (int, bigint, bit, datetime, nvarchar), then tab-separated rows,
-// NULL for a null value.
+// NULL for a null value; lines starting with "#" are comments.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -152,7 +152,7 @@ namespace SqlServerStandIn
                 return;
             }
 
-            var lines = File.ReadAllLines(file).ToList();
+            var lines = File.ReadAllLines(file).Where(l => !l.StartsWith("#")).ToList();
             while (lines.Count > 0)
             {
                 int end = lines.IndexOf("");

@@ -1,4 +1,5 @@
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -23,7 +24,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.Adapters
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            new TdsServer(port, "data").Start();
+            new TdsServer(port, Path.Combine(TestContext.CurrentContext.TestDirectory, "data")).Start();
             connectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=PJMDB;User ID=sync;Password=sync";
         }
 

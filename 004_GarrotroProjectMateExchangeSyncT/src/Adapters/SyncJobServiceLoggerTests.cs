@@ -9,14 +9,15 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.Adapters
         [TestCase(true, "Sync|[Repo / Load]: main\nSys|[Repo / Load]: system\nSync|extended\n")]
         public void MessagesAreRoutedToMainAndSystemLoggers(bool extendedLogging, string expected)
         {
-            File.Delete("sync.log");
+            string log = Path.Combine(TestContext.CurrentContext.TestDirectory, "sync.log");
+            File.Delete(log);
             var logger = ExchangeDataAdapterTests.Job("petrov@example.com", extendedLogging).Logger;
 
             logger.Info("Repo", "Load", "main");
             logger.SysInfo("Repo", "Load", "system");
             logger.ExtendedLogMessage("extended");
 
-            Assert.That(File.ReadAllText("sync.log"), Is.EqualTo(expected));
+            Assert.That(File.ReadAllText(log), Is.EqualTo(expected));
         }
     }
 }
