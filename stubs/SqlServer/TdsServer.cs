@@ -115,8 +115,10 @@ namespace SqlServerStandIn
             }
             else
             {
-                // LOGIN7: LOGINACK (T-SQL, TDS 7.4, server name and version), then DONE
+                // LOGIN7: ENVCHANGE with the server's collation (the one of its nvarchar columns; the client
+                // needs it to send string parameters), LOGINACK (T-SQL, TDS 7.4, server name and version), then DONE
                 string name = "Microsoft SQL Server";
+                w.Write(new byte[] { 0xE3, 8, 0, 7, 5, 0x09, 0x04, 0xD0, 0x00, 0x34, 0 });
                 w.Write((byte)0xAD);
                 w.Write((ushort)(1 + 4 + 1 + name.Length * 2 + 4));
                 w.Write(new byte[] { 1, 0x74, 0, 0, 4, (byte)name.Length });

@@ -35,7 +35,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.Adapters
             return job;
         }
 
-        private static ExchangeDataAdapter Adapter(string email)
+        internal static ExchangeDataAdapter Adapter(string email)
         {
             var adapter = new ExchangeDataAdapter(Job(email));
             adapter.Service.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, email);

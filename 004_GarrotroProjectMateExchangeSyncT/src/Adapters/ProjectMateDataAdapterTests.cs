@@ -20,12 +20,18 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.Adapters
         [OneTimeSetUp]
         public void StartServer()
         {
+            connectionString = StartServer(Path.Combine(TestContext.CurrentContext.TestDirectory, "data"));
+        }
+
+        /// <summary>Starts the stand-in on a free port over the data folder; returns its connection string.</summary>
+        internal static string StartServer(string dataFolder)
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            new TdsServer(port, Path.Combine(TestContext.CurrentContext.TestDirectory, "data")).Start();
-            connectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=PJMDB;User ID=sync;Password=sync";
+            new TdsServer(port, dataFolder).Start();
+            return "Data Source=127.0.0.1," + port + ";Initial Catalog=PJMDB;User ID=sync;Password=sync";
         }
 
         [SetUp]
