@@ -13,14 +13,15 @@ namespace Garrotro.ProjectMate.ExchangeSync
         }
 
         /// <summary>
-        /// Из режимов службы и пользователя берётся меньший по значению
+        /// Из режимов службы и пользователя берётся более строгий: режим пользователя - только
+        /// при двусторонней синхронизации службы
         /// </summary>
         public SynchronizationMode SyncMode
         {
             get
             {
-                return (SynchronizationMode)Math.Min((int)Job.ServiceParameters.CourtMeetgingsSyncMode,
-                    (int)Job.CurrentUser.CourtMeetingsSyncMode);
+                return Job.ServiceParameters.CourtMeetgingsSyncMode == SynchronizationMode.TwoWay
+                    ? Job.CurrentUser.CourtMeetingsSyncMode : Job.ServiceParameters.CourtMeetgingsSyncMode;
             }
         }
 

@@ -5,16 +5,15 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.CourtMeetingSyncStep
 	public class WhenGettingSyncMode : TestBase
 	{
 		/// <summary>
-		/// Of the global and user modes the one that allows less wins; two-way on the user side
-		/// still loses here to a one-way global mode only when the test expects it to, as shown by
-		/// the expected value.
+		/// Of the global and user modes the one that allows less wins: a one-way user mode is
+		/// taken under a two-way global mode.
 		/// </summary>
 		[Test]
 		public void UserSyncModeIsTakenIfItIsMoreRestrictedThanGlobalSyncMode()
 		{
-			ServiceParameters.CourtMeetgingsSyncMode = SynchronizationMode.ProjectMateToExchange;
-			SyncJob.CurrentUser.CourtMeetingsSyncMode = SynchronizationMode.TwoWay;
-			Assert.That(CourtMeetingSyncStep.SyncMode, Is.EqualTo(SynchronizationMode.TwoWay));
+			ServiceParameters.CourtMeetgingsSyncMode = SynchronizationMode.TwoWay;
+			SyncJob.CurrentUser.CourtMeetingsSyncMode = SynchronizationMode.ProjectMateToExchange;
+			Assert.That(CourtMeetingSyncStep.SyncMode, Is.EqualTo(SynchronizationMode.ProjectMateToExchange));
 		}
 
 		/// <summary>
