@@ -169,21 +169,31 @@ namespace SyncConfig
             if (_index < _scripts.Count)
             {
                 // Stays true while scripts are pending, which disables the update command until
-                // the list is exhausted.
+                // the list is exhausted or a script fails.
                 _scriptExecuted = true;
-                using (AdfConnection db = BuildConnection())
+                try
                 {
-                    db.Open();
-                    string name = _scripts[_index];
-                    labelScriptName.Text = GetScriptName(name);
-                    using (Stream script = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
+                    using (AdfConnection db = BuildConnection())
                     {
-                        ExecuteScript(db, script);
+                        db.Open();
+                        string name = _scripts[_index];
+                        labelScriptName.Text = GetScriptName(name);
+                        using (Stream script = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
+                        {
+                            ExecuteScript(db, script);
+                        }
                     }
                 }
+                catch (Exception ex)
+                {
+                    // A failed script ends the update: the error is shown and the command is
+                    // enabled again.
+                    _scriptExecuted = false;
+                    labelScriptName.Text = null;
+                    App.ShowError(ex);
+                    return;
+                }
                 _index++;
-                // Not reached if a script throws; the exception escapes the dispatcher callback
-                // rather than the try in UpdateDatabaseExecuted, and _scriptExecuted remains true.
                 Dispatcher.BeginInvoke(new Action(InvokeExecuteScript), DispatcherPriority.Background);
             }
             else
@@ -199,31 +209,24 @@ namespace SyncConfig
         /// </summary>
         private bool HasAccessRight(string rightName)
         {
-            try
+            string connectionString = BuildConnectionString();
+            if (connectionString == _oldConnectionString)
             {
-                string connectionString = BuildConnectionString();
-                if (connectionString == _oldConnectionString)
+                if (_hasAccessRight == null)
                 {
-                    if (_hasAccessRight == null)
-                    {
-                        _hasAccessRight = InvokeHasAccessRight(rightName);
-                    }
-                }
-                else
-                {
-                    // A changed connection string invalidates both cached permission checks, since
-                    // they describe a different login or database.
-                    _isDbOwner = null;
-                    _hasAccessRight = null;
-                    _oldConnectionString = connectionString;
                     _hasAccessRight = InvokeHasAccessRight(rightName);
                 }
-                return _hasAccessRight.Value;
             }
-            catch
+            else
             {
-                return false;
+                // A changed connection string invalidates both cached permission checks, since
+                // they describe a different login or database.
+                _isDbOwner = null;
+                _hasAccessRight = null;
+                _oldConnectionString = connectionString;
+                _hasAccessRight = InvokeHasAccessRight(rightName);
             }
+            return _hasAccessRight.Value;
         }
 
         private bool InvokeHasAccessRight(string rightName)
@@ -248,29 +251,22 @@ namespace SyncConfig
         /// </summary>
         private bool IsDbOwner()
         {
-            try
+            string connectionString = BuildConnectionString();
+            if (connectionString == _oldConnectionString)
             {
-                string connectionString = BuildConnectionString();
-                if (connectionString == _oldConnectionString)
+                if (_isDbOwner == null)
                 {
-                    if (_isDbOwner == null)
-                    {
-                        _isDbOwner = InvokeIsDbOwner();
-                    }
-                }
-                else
-                {
-                    _isDbOwner = null;
-                    _hasAccessRight = null;
-                    _oldConnectionString = connectionString;
                     _isDbOwner = InvokeIsDbOwner();
                 }
-                return _isDbOwner.Value;
             }
-            catch
+            else
             {
-                return false;
+                _isDbOwner = null;
+                _hasAccessRight = null;
+                _oldConnectionString = connectionString;
+                _isDbOwner = InvokeIsDbOwner();
             }
+            return _isDbOwner.Value;
         }
 
         private bool InvokeIsDbOwner()
@@ -352,8 +348,8 @@ namespace SyncConfig
                     _scripts.AddRange(scripts.Where(t => string.Compare(t, "SyncConfig.Scripts.tables.sql", StringComparison.OrdinalIgnoreCase) == 0));
                     _scripts.AddRange(scripts.Where(t => t.StartsWith("SyncConfig.Scripts.Functions.", StringComparison.OrdinalIgnoreCase)));
                     _scripts.AddRange(scripts.Where(t => t.StartsWith("SyncConfig.Scripts.Procedures.", StringComparison.OrdinalIgnoreCase)));
-                    // Execution starts later on the dispatcher, so errors from the scripts are not
-                    // caught by the try in this method.
+                    // Execution starts later on the dispatcher, so errors from the scripts are
+                    // caught in InvokeExecuteScript, not by the try in this method.
                     Dispatcher.BeginInvoke(new Action(InvokeExecuteScript), DispatcherPriority.Background);
                 }
                 else

@@ -53,6 +53,7 @@ namespace SyncConfig
 				// path.
 				if (!String.IsNullOrWhiteSpace(fullPathName))
 				{
+					_configServiceAbsPath = fullPathName;
 					LoadConfiguration(fullPathName);
 				}
 
@@ -211,9 +212,9 @@ namespace SyncConfig
 
 				foreach (SyncJobConfigurationElement element in _configurationElements)
 				{
-					// New jobs are matched by name, so a new job only reaches the file if its name
-					// is not already in the section.
-					if (!_configurationSection.Jobs.Contains(element.Name))
+					// A job that is not in the section yet is new; a deleted job of the same name
+					// leaves the section before it is added.
+					if (!_configurationSection.Jobs.Cast<SyncJobConfigurationElement>().Contains(element))
 					{
 						newElements.Add(element);
 					}
@@ -281,8 +282,8 @@ namespace SyncConfig
 				if (new JobConfigurationWindow { Element = element }.ShowDialog() == true)
 				{
 					_configurationElements.Add(element);
+					_dirty = true;
 				}
-				_dirty = true;	
 			}
 			catch (Exception ex)
 			{

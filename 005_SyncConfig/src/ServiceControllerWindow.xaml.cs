@@ -39,6 +39,7 @@ namespace SyncConfig
             _parentWindow = parentWindow;
 
             Loaded += ServiceControllerWindow_Loaded;
+            Closed += (sender, e) => _service?.Dispose();
         }
 
         /// <summary>

@@ -213,9 +213,10 @@ namespace SyncConfig
         public static void SetServiceStartMode(int startMode)
         {
             Win32Service service = GetService("pjm2mse");
-            // The return code is ignored here, so a failed change does not throw and Apply still
-            // clears the unsaved flag.
-            service.ChangeStartMode(ServiceController.StartModes[startMode]);
+            // A non-zero code throws as in SetServiceAccount, so Apply keeps the unsaved flag.
+            uint outValue = service.ChangeStartMode(ServiceController.StartModes[startMode]);
+            if(outValue != 0)
+                throw new ManagementException((outValue < errorMessages.Length ? errorMessages[outValue] : "Unknown error") + " (" + outValue + ")");
         }
 
         /// <summary>
