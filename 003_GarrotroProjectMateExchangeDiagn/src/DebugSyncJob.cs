@@ -80,8 +80,7 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
 		    if (shouldCreateMeetingRequest)
 		    {
                 LogMessage("### Trying to create meeting request... ###");
-		        // The email is trimmed before lookup, but stored addresses are compared exactly,
-		        // so the case must match what the user list holds.
+		        // The email is trimmed before lookup and compared with stored addresses ignoring case.
 		        ExecuteWithImpersonation(users, userEmail.Trim(), CreateMeetingRequestInExchange);
 		    }
 
@@ -165,26 +164,27 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
                     LogMessage(email);
                 }
 
-				// Runs a directory lookup for every listed user, so the time this takes grows with
-				// the number of users.
-				PrintAliases(MseAdapter.Service, user.SmtpAddress);
+				// Runs a directory lookup for every listed user with an email, so the time this
+				// takes grows with the number of users.
+				if (user.SmtpAddress != null)
+					PrintAliases(MseAdapter.Service, user.SmtpAddress);
 			}
 		}
 
         /// <summary>
-        /// Does nothing except print a message when no user has this exact address. Single would
+        /// Does nothing except print a message when no user has this address. Single would
         /// throw if two users shared the address; that exception is not caught here, because the
         /// try block starts later.
         /// </summary>
         private void ExecuteWithImpersonation(IList<User> users, string userAddress, Action action)
         {
-            if (users.Count(p => p.SmtpAddress == userAddress) == 0)
+            if (users.Count(p => string.Equals(p.SmtpAddress, userAddress, StringComparison.OrdinalIgnoreCase)) == 0)
             {
                 Console.WriteLine("User with specified email not found");
                 return;
             }
 
-            User user = users.Single(p => p.SmtpAddress == userAddress);
+            User user = users.Single(p => string.Equals(p.SmtpAddress, userAddress, StringComparison.OrdinalIgnoreCase));
 
             // CurrentUser must be set before Impersonate, which acts on the current user.
             CurrentUser = user;

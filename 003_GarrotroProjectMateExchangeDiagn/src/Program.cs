@@ -20,11 +20,13 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
         private static void Main(string[] args)
         {
             // Only the first configured job is used. With more than one job a warning is printed,
-            // but execution still continues.
+            // but execution still continues; with none it stops after the warning.
             SyncServiceConfigurationSection syncServiceConfigurationSection = (SyncServiceConfigurationSection) ConfigurationManager.GetSection("syncService");
             if (syncServiceConfigurationSection.Jobs.Count != 1)
             {
                 Console.WriteLine("Only single job must be specified in config");
+                if (syncServiceConfigurationSection.Jobs.Count == 0)
+                    return;
             }
 
             if (ParseArgs(args))

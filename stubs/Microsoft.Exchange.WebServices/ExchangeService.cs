@@ -1,6 +1,6 @@
 // Stand-in for the Exchange Web Services API's ExchangeService and Appointment: each call checks the
 // credentials against the mailbox store, acts on the impersonated (or the connecting) mailbox and
-// fails as the API does for a wrong password, an unknown mailbox or a missing item.
+// fails as the API does for a wrong password, an unknown mailbox, a missing item or no name to resolve.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,11 +41,13 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public NameResolutionCollection ResolveName(string nameToResolve, ResolveNameSearchLocation searchScope, bool returnContactDetails)
         {
+            if (string.IsNullOrEmpty(nameToResolve))
+                throw new ArgumentException("The name to resolve is required.", "nameToResolve");
             return Call((store, mailbox) =>
             {
                 var result = new NameResolutionCollection();
                 foreach (var found in store.Mailboxes.Where(m => m.Has(nameToResolve)
-                    || m.Name.StartsWith(nameToResolve ?? "", StringComparison.OrdinalIgnoreCase)))
+                    || m.Name.StartsWith(nameToResolve, StringComparison.OrdinalIgnoreCase)))
                 {
                     var contact = new Contact();
                     var addresses = new[] { found.Address }.Concat(found.Aliases).Take(3).ToList();

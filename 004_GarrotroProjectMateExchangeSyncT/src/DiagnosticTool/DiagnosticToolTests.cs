@@ -56,6 +56,12 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.DiagnosticTool
         }
 
         [Test]
+        public void UserWithoutEmailIsListedAndChecksStillRun()
+        {
+            Assert.That(Run("volkov@example.com -oub -la"), Does.Contain("Maria Orlova <<null>>\nMails:\n### LoadingAppointments... ###\n"));
+        }
+
+        [Test]
         public void UnknownEmailIsReported()
         {
             Assert.That(Run("nobody@example.com -mc"), Does.Contain("User with specified email not found"));
