@@ -36,8 +36,8 @@ namespace Garrotro.Adf.Tests.Shared
             int hh = (int)Math.Truncate(hhMm);
             int mm = (int)Math.Round(hhMm * 100) - hh * 100;
             DateTime current = DateTime.UtcNow;
-            // Kind is Unspecified here, unlike the Utc dates above.
-            return new DateTime(current.Year, current.Month, current.Day, hh, mm, 0);
+            // Kind is Unspecified here, unlike the Utc dates above. 3.30 and 15.30 both give 15:30.
+            return new DateTime(current.Year, current.Month, current.Day, hh % 12 + 12, mm, 0);
         }
 
         public static int Minutes(this int minutesValue)
