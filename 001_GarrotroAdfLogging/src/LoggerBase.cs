@@ -228,6 +228,7 @@ namespace Garrotro.Adf.Logging
             decimal divider = 1024 * 1024;
             decimal currentMb = ((decimal)currentProcess.WorkingSet64) / divider;
             decimal peakMb = ((decimal)currentProcess.PeakWorkingSet64) / divider;
+            currentProcess.Dispose();
 
             builder.AppendLine();
             builder.AppendLine("Использование памяти.");
