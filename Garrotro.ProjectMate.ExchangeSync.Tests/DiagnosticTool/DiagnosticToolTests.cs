@@ -14,7 +14,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.DiagnosticTool
 
         private static string Run(string arguments)
         {
-            var info = new ProcessStartInfo("bash", "003_GarrotroProjectMateExchangeDiagn/run.sh " + arguments)
+            var info = new ProcessStartInfo("bash", "Garrotro.ProjectMate.ExchangeDiagnosticTool/run.sh " + arguments)
             {
                 WorkingDirectory = Path.GetFullPath(Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../..")),
                 RedirectStandardOutput = true

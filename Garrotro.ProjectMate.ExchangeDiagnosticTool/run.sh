@@ -5,9 +5,9 @@
 set -e
 cd "$(dirname "$0")/.."
 dotnet build -nologo -v q stubs/SqlServer/SqlServer.csproj >/dev/null
-dotnet build -nologo -v q 003_GarrotroProjectMateExchangeDiagn/Garrotro.ProjectMate.ExchangeDiagnosticTool.csproj >/dev/null
+dotnet build -nologo -v q Garrotro.ProjectMate.ExchangeDiagnosticTool/Garrotro.ProjectMate.ExchangeDiagnosticTool.csproj >/dev/null
 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 >/dev/null &
 server=$!
 trap 'kill $server' EXIT
 until (echo > /dev/tcp/127.0.0.1/14330) 2>/dev/null; do sleep 0.2; done
-dotnet 003_GarrotroProjectMateExchangeDiagn/bin/Debug/net10.0/Garrotro.ProjectMate.ExchangeDiagnosticTool.dll "$@"
+dotnet Garrotro.ProjectMate.ExchangeDiagnosticTool/bin/Debug/net10.0/Garrotro.ProjectMate.ExchangeDiagnosticTool.dll "$@"
