@@ -238,7 +238,7 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
                                      RowVersion = randomizerBetweenZeroAndTenThousand.Next(500000, 900000),
                                      State = MeetingRequestState.Scheduled,
                                      SyncTime = null, 
-                                     Attendies = new CommonAttendeeCollection()
+                                     Attendees = new CommonAttendeeCollection()
                                  };
 
             // Existing meeting requests are loaded before the new one is created.

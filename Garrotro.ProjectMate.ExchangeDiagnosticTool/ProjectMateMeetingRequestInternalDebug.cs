@@ -88,7 +88,7 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
             get; set;
         }
 
-        public IAttendeeCollection Attendies
+        public IAttendeeCollection Attendees
         {
             get; set;
         }

@@ -20,8 +20,8 @@ namespace Garrotro.ProjectMate.ExchangeSync
         {
             get
             {
-                return Job.ServiceParameters.CourtMeetgingsSyncMode == SynchronizationMode.TwoWay
-                    ? Job.CurrentUser.CourtMeetingsSyncMode : Job.ServiceParameters.CourtMeetgingsSyncMode;
+                return Job.ServiceParameters.CourtMeetingsSyncMode == SynchronizationMode.TwoWay
+                    ? Job.CurrentUser.CourtMeetingsSyncMode : Job.ServiceParameters.CourtMeetingsSyncMode;
             }
         }
 

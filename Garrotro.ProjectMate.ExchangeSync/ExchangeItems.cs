@@ -113,7 +113,7 @@ namespace Garrotro.ProjectMate.ExchangeSync
             Native.IsReminderSet = pjmItem.Reminder.HasValue;
             Native.ReminderMinutesBeforeStart = pjmItem.ReminderMinutesBeforeStart;
             Native.RequiredAttendees.Clear();
-            foreach (string email in pjmItem.Attendies.Select(a => a.Email))
+            foreach (string email in pjmItem.Attendees.Select(a => a.Email))
                 Native.RequiredAttendees.Add(email);
         }
 

@@ -212,7 +212,7 @@ namespace Garrotro.ProjectMate.ExchangeSync
             MeetingRequests = new ProjectMateMeetingRequestCollection();
             foreach (var request in requests)
             {
-                ((CommonAttendeeCollection)request.Attendies).AddRange(attendees.Where(a => a.MeetingRequestId == request.Id).Select(a => a.Attendee));
+                ((CommonAttendeeCollection)request.Attendees).AddRange(attendees.Where(a => a.MeetingRequestId == request.Id).Select(a => a.Attendee));
                 MeetingRequests.Add(new ProjectMateMeetingRequest(request));
             }
         }

@@ -20,7 +20,7 @@ namespace Garrotro.ProjectMate.ExchangeSync
         DateTime End { get; }
         Importance Importance { get; }
         string Location { get; }
-        IAttendeeCollection Attendies { get; }
+        IAttendeeCollection Attendees { get; }
 
         string ToXml();
     }
@@ -42,7 +42,7 @@ namespace Garrotro.ProjectMate.ExchangeSync
         public string Location { get; set; }
 
         [XmlIgnore]
-        public IAttendeeCollection Attendies { get; set; } = new CommonAttendeeCollection();
+        public IAttendeeCollection Attendees { get; set; } = new CommonAttendeeCollection();
 
         public string ToXml()
         {
@@ -76,7 +76,7 @@ namespace Garrotro.ProjectMate.ExchangeSync
         public DateTime End { get { return data.End; } }
         public Importance Importance { get { return data.Importance; } }
         public string Location { get { return data.Location; } }
-        public IAttendeeCollection Attendies { get { return data.Attendies; } }
+        public IAttendeeCollection Attendees { get { return data.Attendees; } }
 
         public override string ToXml()
         {

@@ -7,8 +7,8 @@ namespace Garrotro.ProjectMate.ExchangeSync
     /// </summary>
     public interface IServiceParameters
     {
-        SynchronizationMode MeetginReqestsSyncMode { get; }
-        SynchronizationMode CourtMeetgingsSyncMode { get; }
+        SynchronizationMode MeetingRequestsSyncMode { get; }
+        SynchronizationMode CourtMeetingsSyncMode { get; }
         bool KadArbitrSyncEnabled { get; }
     }
 
@@ -21,13 +21,13 @@ namespace Garrotro.ProjectMate.ExchangeSync
         {
             if (!reader.Read())
                 return;
-            MeetginReqestsSyncMode = (SynchronizationMode)reader.GetInt32(reader.GetOrdinal("MeetingRequestsSyncMode"));
-            CourtMeetgingsSyncMode = (SynchronizationMode)reader.GetInt32(reader.GetOrdinal("CourtMeetingsSyncMode"));
+            MeetingRequestsSyncMode = (SynchronizationMode)reader.GetInt32(reader.GetOrdinal("MeetingRequestsSyncMode"));
+            CourtMeetingsSyncMode = (SynchronizationMode)reader.GetInt32(reader.GetOrdinal("CourtMeetingsSyncMode"));
             KadArbitrSyncEnabled = reader.GetBoolean(reader.GetOrdinal("KadArbitrSyncEnabled"));
         }
 
-        public SynchronizationMode MeetginReqestsSyncMode { get; private set; }
-        public SynchronizationMode CourtMeetgingsSyncMode { get; private set; }
+        public SynchronizationMode MeetingRequestsSyncMode { get; private set; }
+        public SynchronizationMode CourtMeetingsSyncMode { get; private set; }
         public bool KadArbitrSyncEnabled { get; private set; }
     }
 }

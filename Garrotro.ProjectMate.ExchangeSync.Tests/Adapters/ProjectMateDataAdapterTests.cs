@@ -57,7 +57,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.Adapters
         {
             var parameters = adapter.GetParameters();
 
-            Assert.That(new object[] { parameters.CourtMeetgingsSyncMode, parameters.MeetginReqestsSyncMode, parameters.KadArbitrSyncEnabled },
+            Assert.That(new object[] { parameters.CourtMeetingsSyncMode, parameters.MeetingRequestsSyncMode, parameters.KadArbitrSyncEnabled },
                 Is.EqualTo(new object[] { SynchronizationMode.TwoWay, SynchronizationMode.ProjectMateToExchange, true }));
         }
 

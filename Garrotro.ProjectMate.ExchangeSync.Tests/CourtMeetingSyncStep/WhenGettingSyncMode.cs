@@ -11,7 +11,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.CourtMeetingSyncStep
 		[Test]
 		public void UserSyncModeIsTakenIfItIsMoreRestrictedThanGlobalSyncMode()
 		{
-			ServiceParameters.CourtMeetgingsSyncMode = SynchronizationMode.TwoWay;
+			ServiceParameters.CourtMeetingsSyncMode = SynchronizationMode.TwoWay;
 			SyncJob.CurrentUser.CourtMeetingsSyncMode = SynchronizationMode.ProjectMateToExchange;
 			Assert.That(CourtMeetingSyncStep.SyncMode, Is.EqualTo(SynchronizationMode.ProjectMateToExchange));
 		}
@@ -22,7 +22,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.CourtMeetingSyncStep
 		[Test]
 		public void GlobalSyncModeIsTakenIfItMoreRestrictedThanUserSyncMode()
 		{
-			ServiceParameters.CourtMeetgingsSyncMode = SynchronizationMode.ProjectMateToExchange;
+			ServiceParameters.CourtMeetingsSyncMode = SynchronizationMode.ProjectMateToExchange;
 			SyncJob.CurrentUser.CourtMeetingsSyncMode = SynchronizationMode.ExchangeToProjectMate;
 			Assert.That(CourtMeetingSyncStep.SyncMode, Is.EqualTo(SynchronizationMode.ProjectMateToExchange));
 		}

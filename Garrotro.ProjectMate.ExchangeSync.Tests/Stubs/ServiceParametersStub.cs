@@ -28,9 +28,9 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.Stubs
 
         public SynchronizationMode TimeEntriesSyncMode { get; set; }
 
-        public SynchronizationMode MeetginReqestsSyncMode { get; set; }
+        public SynchronizationMode MeetingRequestsSyncMode { get; set; }
 
-        public SynchronizationMode CourtMeetgingsSyncMode { get; set; }
+        public SynchronizationMode CourtMeetingsSyncMode { get; set; }
 
         public string ExchangeSyncAdministrator { get; set; }
 

@@ -18,7 +18,7 @@ namespace Garrotro.ProjectMate.ExchangeSync.Tests.CourtMeetingSyncStep.ProcessPr
             // Both the service setting and the current user's setting are set to two-way, so each
             // test below starts where changes from the mail side are allowed back into the
             // practice system.
-            ServiceParameters.CourtMeetgingsSyncMode = SynchronizationMode.TwoWay;
+            ServiceParameters.CourtMeetingsSyncMode = SynchronizationMode.TwoWay;
             SyncJob.CurrentUser.CourtMeetingsSyncMode = SynchronizationMode.TwoWay;
         }
 
