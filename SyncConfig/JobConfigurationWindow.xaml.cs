@@ -151,13 +151,13 @@ namespace SyncConfig
             }
         }
 
-        private string GetScriptName(string s)
+        private string GetScriptName(string resourceName)
         {
             // Takes the last two dot-separated parts of the resource name, e.g.
             // "SyncConfig.Scripts.Procedures.Foo.sql" gives "Foo.sql". A name without a dot would
             // index below zero.
-            string[] r = s.Split('.');
-            return r[r.Length - 2] + "." + r[r.Length - 1];
+            string[] parts = resourceName.Split('.');
+            return parts[parts.Length - 2] + "." + parts[parts.Length - 1];
         }
 
         /// <summary>
@@ -395,8 +395,7 @@ namespace SyncConfig
                 }
                 // FindFolders on the message root is a cheap call that forces an authenticated
                 // round trip, proving the URL, version and credentials together.
-                FolderView fv = new FolderView(16);
-                service.FindFolders(WellKnownFolderName.MsgFolderRoot, fv);
+                service.FindFolders(WellKnownFolderName.MsgFolderRoot, new FolderView(16));
                 // ServerInfo is filled from the response of the preceding call, so it must come
                 // after FindFolders.
                 App.ShowMessage("Тестирование соединения с Exchange Server завершено успешно (" + service.ServerInfo.VersionString + ")");

@@ -380,7 +380,7 @@ namespace SyncConfig
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void SericeParametersExecuted(
+		private void ServiceParametersExecuted(
 			object sender, 
 			System.Windows.Input.ExecutedRoutedEventArgs e)
 		{

@@ -73,12 +73,12 @@ namespace SyncConfig
                 if(string.Compare(win32Service.StartName, "LocalSystem", StringComparison.OrdinalIgnoreCase) == 0)
                 { // Системный аккаунт
                     radioLocalSystemAccount.IsChecked = true;
-                    radionThisAccount.IsChecked = false;
+                    radioThisAccount.IsChecked = false;
                 }
                 else
                 { // Обычный аккаунт с паролем
                     radioLocalSystemAccount.IsChecked = false;
-                    radionThisAccount.IsChecked = true;
+                    radioThisAccount.IsChecked = true;
                     textUser.Text = win32Service.StartName;
                     // The real password cannot be read back, so a placeholder fills both boxes and
                     // ApplyExecuted refuses to save it.
@@ -265,7 +265,7 @@ namespace SyncConfig
                     {
                         SyncConfig.ServiceController.SetServiceAccount(null, null);
                     }
-                    else if(radionThisAccount.IsChecked == true)
+                    else if(radioThisAccount.IsChecked == true)
                     {
                         if(string.IsNullOrWhiteSpace(textUser.Text))
                             throw new ApplicationException("Необходимо указать имя пользователя");
@@ -306,9 +306,9 @@ namespace SyncConfig
         {
             // Checked events can fire during InitializeComponent before this field is assigned, so
             // the null check avoids a crash.
-            if(radionThisAccount != null)
+            if(radioThisAccount != null)
             {
-                bool state = radionThisAccount.IsChecked == true;
+                bool state = radioThisAccount.IsChecked == true;
                 textUser.IsEnabled = state;
                 textPassword.IsEnabled = state;
                 textConfirmation.IsEnabled = state;

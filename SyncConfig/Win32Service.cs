@@ -203,7 +203,7 @@ namespace SyncConfig
                 // The codes are used as indices into errorMessages, which covers 0 to 24; for
                 // example code 15 gives "Service Logon Failure (15)", and code 30 gives "Unknown
                 // error (30)".
-                if((ulong)outValue < (ulong)errorMessages.Length)
+                if(outValue < errorMessages.Length)
                     throw new ManagementException(errorMessages[outValue] + " (" + outValue + ")");
                 else
                     throw new ManagementException("Unknown error (" + outValue + ")");
