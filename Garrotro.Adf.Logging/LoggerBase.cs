@@ -226,8 +226,8 @@ namespace Garrotro.Adf.Logging
 
             // 1 Mb.
             decimal divider = 1024 * 1024;
-            decimal currentMb = ((decimal)currentProcess.WorkingSet64) / divider;
-            decimal peakMb = ((decimal)currentProcess.PeakWorkingSet64) / divider;
+            decimal currentMb = currentProcess.WorkingSet64 / divider;
+            decimal peakMb = currentProcess.PeakWorkingSet64 / divider;
             currentProcess.Dispose();
 
             builder.AppendLine();
@@ -324,15 +324,15 @@ namespace Garrotro.Adf.Logging
         /// Examples: ("Repo", "Load") gives "[Repo / Load]: ", (null, "Load") gives "[ / Load]: ",
         /// and both empty give "".
         /// </summary>
-        private string FormatSource(string source1, string source2)
+        private string FormatSource(string sourceType, string sourceMethod)
         {
             string result = "";
 
-            if (!String.IsNullOrEmpty(source1))
-                result = source1;
+            if (!String.IsNullOrEmpty(sourceType))
+                result = sourceType;
 
-            if (!String.IsNullOrEmpty(source2))
-                result += string.Format(" / {0}", source2);
+            if (!String.IsNullOrEmpty(sourceMethod))
+                result += string.Format(" / {0}", sourceMethod);
 
             if (!String.IsNullOrEmpty(result))
                 result = string.Format("[{0}]: ", result);

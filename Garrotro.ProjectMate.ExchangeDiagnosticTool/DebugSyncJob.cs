@@ -117,9 +117,9 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
 						int contactSyncModeOrdinal = reader.GetOrdinal("ContactsSyncMode");
 						int timeEntriesSyncModeOrdinal = reader.GetOrdinal("TimeEntriesSyncMode");
 						int meetingRequestSyncModeOrdinal = reader.GetOrdinal("MeetingRequestsSyncMode");
-						int caseMeetingSyncModeOrdinal = reader.GetOrdinal("CourtMeetingsSyncMode");
-						int calendarSpanPeriodOrdinal = reader.GetOrdinal("CalendarSyncPeriod");
-						int meetingRequestsSpanPeriodOrdinal = reader.GetOrdinal("MeetingRequestSyncPeriod");
+						int courtMeetingSyncModeOrdinal = reader.GetOrdinal("CourtMeetingsSyncMode");
+						int calendarSyncPeriodOrdinal = reader.GetOrdinal("CalendarSyncPeriod");
+						int meetingRequestSyncPeriodOrdinal = reader.GetOrdinal("MeetingRequestSyncPeriod");
 						int syncRemindersOrdinal = reader.GetOrdinal("SyncReminders");
 						int loggingModeOrdinal = reader.GetOrdinal("LoggingMode");
 
@@ -135,9 +135,9 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
 											ContactsSyncMode = (SynchronizationMode)reader.GetInt32(contactSyncModeOrdinal),
 											TimeEntriesSyncMode = (SynchronizationMode)reader.GetInt32(timeEntriesSyncModeOrdinal),
 											MeetingRequestsSyncMode = (SynchronizationMode)reader.GetInt32(meetingRequestSyncModeOrdinal),
-											CourtMeetingsSyncMode = (SynchronizationMode)reader.GetInt32(caseMeetingSyncModeOrdinal),
-											CalendarSyncPeriod = (CalendarSyncPeriod)reader.GetInt32(calendarSpanPeriodOrdinal),
-											MeetingRequestSyncPeriod = (CalendarSyncPeriod)reader.GetInt32(meetingRequestsSpanPeriodOrdinal),
+											CourtMeetingsSyncMode = (SynchronizationMode)reader.GetInt32(courtMeetingSyncModeOrdinal),
+											CalendarSyncPeriod = (CalendarSyncPeriod)reader.GetInt32(calendarSyncPeriodOrdinal),
+											MeetingRequestSyncPeriod = (CalendarSyncPeriod)reader.GetInt32(meetingRequestSyncPeriodOrdinal),
 											SyncReminders = reader.GetInt32(syncRemindersOrdinal) == 1,
 											LoggingMode = (UserLoggingMode)reader.GetInt32(loggingModeOrdinal)
 							            };
@@ -216,7 +216,7 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
             DateTime end = unspecifiedKindNow + duration;
             // The seed is the millisecond component only, 0 to 999, so runs within the same
             // millisecond value produce the same "random" numbers.
-            var randomizerBetweenZeroAndTenThousand = new Random((DateTime.Now - DateTime.MinValue).Milliseconds);
+            var random = new Random((DateTime.Now - DateTime.MinValue).Milliseconds);
 
             var meetingRequest = new ProjectMateMeetingRequestInternalDebug
                                  {
@@ -226,8 +226,8 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
                                      Duration = duration,
                                      End = end,
                                      ExchangeId = null,
-                                     FileAs = "test" + randomizerBetweenZeroAndTenThousand.Next(500000, 900000),
-                                     Id = randomizerBetweenZeroAndTenThousand.Next(500000, 900000),
+                                     FileAs = "test" + random.Next(500000, 900000),
+                                     Id = random.Next(500000, 900000),
                                      Importance = Importance.Normal,
                                      IsOrganizer = true,
                                      Location = null,
@@ -235,7 +235,7 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
                                      Organizer = null,
                                      Reminder = unspecifiedKindNow - TimeSpan.FromMinutes(15),
                                      ReminderMinutesBeforeStart = 15,
-                                     RowVersion = randomizerBetweenZeroAndTenThousand.Next(500000, 900000),
+                                     RowVersion = random.Next(500000, 900000),
                                      State = MeetingRequestState.Scheduled,
                                      SyncTime = null, 
                                      Attendees = new CommonAttendeeCollection()

@@ -8,7 +8,7 @@ namespace Garrotro.ProjectMate.ExchangeDiagnosticTool
     /// </summary>
     internal class ExchangeMeetingRequestDebug : ExchangeMeetingRequest
     {
-        public Appointment Native
+        public new Appointment Native
         {
             get
             {
